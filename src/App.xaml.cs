@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace MelsaBex
+{
+    public partial class App : Application
+    {
+    }
+}
