@@ -99,9 +99,8 @@ public class PlaceDataModel
         if (openFileDialog.ShowDialog() == true)
         {
             LoadPlaces(openFileDialog.FileName);
+            Modified = false; // Since we loaded new data, we can reset the modified flag
         }
-
-        Modified = false; // Since we loaded new data, we can reset the modified flag
     }
 
     private void SaveCurrentFile()

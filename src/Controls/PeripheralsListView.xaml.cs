@@ -105,6 +105,12 @@ namespace MelsaBex.Controls
                 // the UI thread.
                 Dispatcher.Invoke(UpdateAssignButtonState);
             }
+            else if (e.PropertyName == nameof(PlaceDataModel.CurrentFileName))
+            {
+                // Also announced after a load, which changes the desks, so the Place column runs
+                // the converter again.
+                Dispatcher.Invoke(() => CollectionViewSource.GetDefaultView(PeripheralsList.ItemsSource)?.Refresh());
+            }
         }
 
         private void UpdateAssignButtonState()
