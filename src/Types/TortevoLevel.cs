@@ -17,13 +17,6 @@ namespace MelsaBex.Types
         /// <summary>
         /// Replaces the zone with the same id in its place, else appends it.
         /// </summary>
-        public void AddOrUpdateZone(TortevoZone zone)
-        {
-            int index = Zones.FindIndex(z => z.ZoneId == zone.ZoneId);
-            if (index >= 0)
-                Zones[index] = zone;
-            else
-                Zones.Add(zone);
-        }
+        public void AddOrUpdateZone(TortevoZone zone) => Zones.AddOrReplace(zone, z => z.ZoneId);
     }
 }

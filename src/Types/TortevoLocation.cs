@@ -17,13 +17,6 @@ namespace MelsaBex.Types
         /// <summary>
         /// Replaces the floor with the same id in its place, else appends it.
         /// </summary>
-        public void AddOrUpdateLevel(TortevoLevel level)
-        {
-            int index = Levels.FindIndex(l => l.LevelId == level.LevelId);
-            if (index >= 0)
-                Levels[index] = level;
-            else
-                Levels.Add(level);
-        }
+        public void AddOrUpdateLevel(TortevoLevel level) => Levels.AddOrReplace(level, l => l.LevelId);
     }
 }

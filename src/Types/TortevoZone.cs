@@ -17,13 +17,6 @@ namespace MelsaBex.Types
         /// <summary>
         /// Replaces the desk with the same id in its place, else appends it.
         /// </summary>
-        public void AddOrUpdatePlace(TortevoPlace place)
-        {
-            int index = Places.FindIndex(p => p.PlaceId == place.PlaceId);
-            if (index >= 0)
-                Places[index] = place;
-            else
-                Places.Add(place);
-        }
+        public void AddOrUpdatePlace(TortevoPlace place) => Places.AddOrReplace(place, p => p.PlaceId);
     }
 }
