@@ -58,8 +58,8 @@ namespace MelsaBex
 
         private void ExitMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            if (AttemptCloseApp())
-                Close();
+            // Close raises Closing, where Window_Closing asks, so the menu asks only once.
+            Close();
         }
 
         /// <summary>

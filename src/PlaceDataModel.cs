@@ -7,6 +7,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Globalization;
 using System.IO;
+using System.Windows;
 using System.Windows.Input;
 
 /// <summary>
@@ -98,8 +99,17 @@ public class PlaceDataModel
         };
         if (openFileDialog.ShowDialog() == true)
         {
-            LoadPlaces(openFileDialog.FileName);
-            Modified = false; // Since we loaded new data, we can reset the modified flag
+            // An exception out of a command would end the program and lose unsaved changes; a
+            // failed load has left the tree, the file name and the flag as they were.
+            try
+            {
+                LoadPlaces(openFileDialog.FileName);
+                Modified = false; // Since we loaded new data, we can reset the modified flag
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Open", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
     }
 
@@ -107,7 +117,16 @@ public class PlaceDataModel
     {
         if (CurrentFileName != null)
         {
-            SavePlaces(CurrentFileName);
+            // A failed save keeps the changes in memory and marked unsaved, so they can be saved
+            // elsewhere.
+            try
+            {
+                SavePlaces(CurrentFileName);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Save", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
     }
 
@@ -120,9 +139,16 @@ public class PlaceDataModel
 
         if (saveFileDialog.ShowDialog() == true)
         {
-            SavePlaces(saveFileDialog.FileName);
-            // Set only after the write returns, so a failed save keeps the previous file name.
-            CurrentFileName = saveFileDialog.FileName;
+            try
+            {
+                SavePlaces(saveFileDialog.FileName);
+                // Set only after the write returns, so a failed save keeps the previous file name.
+                CurrentFileName = saveFileDialog.FileName;
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Save As", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
     }
 
@@ -310,6 +336,12 @@ public class PlaceDataModel
 
             if (!string.IsNullOrEmpty(row.SerialNumber))
             {
+                // A serial the file lists under an earlier desk too is taken off that desk, so it
+                // stays only on the desk the map names, as AssignSerials keeps it.
+                if (_serialMap.TryGetValue(row.SerialNumber, out var earlier) && earlier != place)
+                {
+                    earlier.RemoveSerial(row.SerialNumber);
+                }
                 _serialMap[row.SerialNumber] = place;
             }
 

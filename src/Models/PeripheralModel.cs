@@ -46,13 +46,17 @@ namespace MelsaBex.Models
             {
                 // Create a WMI query searcher for *root/wmi.WmiMonitorID* - This is the standard way to
                 // get monitor information from Windows via WMI. It is typically used in PowerShell scripts or WMI tools.
-                var searcher = new System.Management.ManagementObjectSearcher("root\\wmi", "SELECT * FROM WmiMonitorID");
+                // The searcher, the collection and each object hold WMI handles, released on
+                // every rebuild.
+                using var searcher = new System.Management.ManagementObjectSearcher("root\\wmi", "SELECT * FROM WmiMonitorID");
 
                 // Invoke the get-operation on the query.
-                ManagementObjectCollection queryCollection = searcher.Get();
+                using ManagementObjectCollection queryCollection = searcher.Get();
 
                 foreach (ManagementObject mo in queryCollection)
                 {
+                    // Released at the end of each pass, a skipped monitor included.
+                    using var managementObject = mo;
                     // The WMI string properties come back as UInt16 arrays padded with zeros, not
                     // as strings.
                     var serialNumberIDArr = (ushort[])mo["SerialNumberID"];

@@ -5,7 +5,9 @@
 // PeripheralModel calls, in the shapes of the real package so that the app's compiled calls bind.
 namespace System.Management
 {
-    public class ManagementObjectSearcher
+    // The searcher, the collection and the objects are disposable as in the real package; here
+    // they hold no handles, so Dispose has nothing to release.
+    public class ManagementObjectSearcher : IDisposable
     {
         private readonly string _query;
 
@@ -42,6 +44,10 @@ namespace System.Management
             return new ManagementObjectCollection(monitors);
         }
 
+        public void Dispose()
+        {
+        }
+
         /// <summary>
         /// The text of the base block's display descriptor with this tag, up to its 0x0A end, as
         /// WMI gives it: one UInt16 a character, padded with zeros. Null when there is none.
@@ -63,7 +69,7 @@ namespace System.Management
         }
     }
 
-    public class ManagementObjectCollection
+    public class ManagementObjectCollection : IDisposable
     {
         private readonly List<ManagementBaseObject> _objects;
 
@@ -73,6 +79,10 @@ namespace System.Management
         }
 
         public ManagementObjectEnumerator GetEnumerator() => new ManagementObjectEnumerator(_objects);
+
+        public void Dispose()
+        {
+        }
 
         public class ManagementObjectEnumerator : IDisposable
         {
@@ -94,7 +104,7 @@ namespace System.Management
         }
     }
 
-    public class ManagementBaseObject
+    public class ManagementBaseObject : IDisposable
     {
         private readonly Dictionary<string, object?> _properties;
 
@@ -104,6 +114,10 @@ namespace System.Management
         }
 
         public object? this[string propertyName] => _properties[propertyName];
+
+        public void Dispose()
+        {
+        }
     }
 
     public class ManagementObject : ManagementBaseObject
