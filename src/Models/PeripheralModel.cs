@@ -72,14 +72,14 @@ namespace MelsaBex.Models
                         // string.
                         string? userFriendlyName = userFriendlyNameArr != null && userFriendlyNameArr.Length != 0 ? GetStringFromUInt16Array(userFriendlyNameArr) : null;
 
-                        var peripehralInfo = new PeripheralInformation()
+                        var peripheralInfo = new PeripheralInformation()
                         {
                             SerialNumber = serialNumber, 
                             Name = userFriendlyName, 
                             DeviceType = Types.PeripheralType.Monitor
                         };                       
 
-                        Peripherals.Add(peripehralInfo);
+                        Peripherals.Add(peripheralInfo);
                     }                    
                 }
             }
